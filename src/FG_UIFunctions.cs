@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FG_UIFunctions : MonoBehaviour 
+{
+	public static int selected_car = 0;
+}
