@@ -119,7 +119,6 @@ namespace UnityEngine
 		public bool loop;
 		public float spatialBlend, minDistance, pitch = 1f, volume = 1f;
 		public void Play () => lastPlayed = clip;
-		public void PlayOneShot (AudioClip clip) => lastPlayed = clip;
 	}
 
 	public class RangeAttribute : Attribute
@@ -188,9 +187,10 @@ namespace UnityEngine
 
 		static IEnumerable<MonoBehaviour> Live () => All<MonoBehaviour> ().Where (b => b.enabled).ToList ();
 
+		// A behaviour enabled after this frame's starts waits for the next frame.
 		static void Broadcast (string message)
 		{
-			foreach (var behaviour in Live ())
+			foreach (var behaviour in Live ().Where (b => b.started))
 			{
 				Send (behaviour, message);
 			}
