@@ -307,13 +307,15 @@ public class FG_Car_Controller : MonoBehaviour {
 		float minRatio = 0f;
 		float range = 0f;
 		
+		// Past the last threshold the band is the last one.
+		if (i == gearRatio.Length)
+			i--;
+		
 		if (i == 0)
 			minRatio = 0; 
 		else 
 			minRatio = gearRatio[i - 1];
 		
-		// If speed exceeds every threshold, i equals gearRatio.Length and this indexes past the
-		// array.
 		range = gearRatio[i];	
 		
 		engineAudioSource.pitch = ((((currentSpeed / 7) + (minRatio / 3)) / (range + minRatio)) ) + car_engine_start_pitch;
@@ -466,6 +468,7 @@ public class FG_Car_Controller : MonoBehaviour {
 			FG_UIFunctions_Game.game_state = 2;
 			if (collision.relativeVelocity.magnitude > impactForce && crashSounds.Count > 0 && collision.contacts[0].thisCollider.gameObject.transform != transform.parent) 
 			{				
+				engineAudioSource.PlayOneShot (crashSounds[Random.Range (0, crashSounds.Count)]);
 			}
 		}
 	}
@@ -550,22 +553,21 @@ public class FG_Car_Controller : MonoBehaviour {
 		{
 			if (raycast_hit.collider.transform.root.GetComponent<FG_Car_Controller> () && currentSpeed > 25 && motorInput > 0) 
 			{
-				// The boost uses world forward, not the car's heading.
-				rigid.AddForce (Vector3.forward * 500f);
+				rigid.AddForce (transform.forward * 500f);
 			}
 		}
 		if (Physics.Raycast (new Vector3 (transform.position.x, transform.position.y + slipstreamRayHeight, transform.position.z), Quaternion.AngleAxis (0f, transform.up) * raycast_direction, out raycast_hit, 20f)) 
 		{
 			if (raycast_hit.collider.transform.root.GetComponent<FG_Car_Controller> () && currentSpeed > 25 && motorInput > 0) 
 			{
-				rigid.AddForce (Vector3.forward * 500f);
+				rigid.AddForce (transform.forward * 500f);
 			}
 		}
 		if (Physics.Raycast (new Vector3 (transform.position.x + 1f, transform.position.y + slipstreamRayHeight, transform.position.z), Quaternion.AngleAxis (0f, transform.up) * raycast_direction, out raycast_hit, 20f)) 
 		{
 			if (raycast_hit.collider.transform.root.GetComponent<FG_Car_Controller> () && currentSpeed > 25 && motorInput > 0) 
 			{
-				rigid.AddForce (Vector3.forward * 500f);
+				rigid.AddForce (transform.forward * 500f);
 			}
 		}
 	}

@@ -119,6 +119,7 @@ namespace UnityEngine
 		public bool loop;
 		public float spatialBlend, minDistance, pitch = 1f, volume = 1f;
 		public void Play () => lastPlayed = clip;
+		public void PlayOneShot (AudioClip clip) => lastPlayed = clip;
 	}
 
 	public class RangeAttribute : Attribute
