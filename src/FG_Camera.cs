@@ -80,7 +80,11 @@ public class FG_Camera : MonoBehaviour
 		{
 			// Looks the car up by name until it exists, so the car may spawn after this camera
 			// starts.
-			target = GameObject.Find ("Game_Car_" + FG_UIFunctions.selected_car).transform;
+			GameObject car = GameObject.Find ("Game_Car_" + FG_UIFunctions.selected_car);
+			if (car)
+			{
+				target = car.transform;
+			}
 		}
 	}
 

@@ -194,6 +194,16 @@ public class JobTests : IDisposable
 		Play ("click Button_Camera", "run 1");
 		Highlighted (0);
 		Assert.Null (GameObject.Find ("Free_Camera_Arrows"));
+
+		// With no car to follow yet, the camera waits for one.
+		var follow = GameObject.Find ("Main Camera").GetComponent<FG_Camera> ();
+		follow.target = null;
+		car = Car;
+		car.gameObject.SetActive (false);
+		Program.Command ("run 1");
+		car.gameObject.SetActive (true);
+		Play ("run 1");
+		Assert.Same (car.transform, follow.target);
 	}
 
 	[Fact]
